@@ -152,8 +152,10 @@ namespace UserModule_SOLTABEX
                     // is set to 5.
                     PIECE = (ushort) ( Functions.Atoi( TEMPSTRING ) ) ; 
                     __context__.SourceCodeLine = 199;
-                    // PIECE is not range-checked here. The feedback array is indexed 1 to 32.
-                    OUTPUT_SOURCE_FB[ PIECE ]  .Value = (ushort) ( CHANNELSTATE ) ; 
+                    // The feedback array is indexed 1 to 32; a reply naming no output in that range
+                    // is dropped.
+                    if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( (PIECE >= 1) && (PIECE <= 32) ))  ) ) 
+                        OUTPUT_SOURCE_FB[ PIECE ]  .Value = (ushort) ( CHANNELSTATE ) ; 
                     } 
                 
                 __context__.SourceCodeLine = 190;

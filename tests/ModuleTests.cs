@@ -69,6 +69,14 @@ public class ModuleTests
     }
 
     [Fact]
+    public void ReplyNamingNoOutputFrom1To32IsDroppedAndParsingGoesOn()
+    {
+        Receive("AV: 5->33" + CrLf + "AV: OFF" + CrLf);
+        Receive("AV: 6->13" + CrLf);
+        Assert.Equal(6, Feedback(13));
+    }
+
+    [Fact]
     public void SplitReplyAppliesAtItsDelimiter()
     {
         Receive("AV: 5->1");
