@@ -173,18 +173,16 @@ namespace UserModule_SOLTABEX
                 SplusExecutionContext __context__ = SplusThreadStartCode(__eventArgs__);
                 __context__.SourceCodeLine = 236;
                 // Guards against a second change event re-entering the parse while one is already
-                // draining the buffer. The flag is cleared on line 163 either way.
+                // draining the buffer. Only the handler that set the flag clears it.
                 if ( Functions.TestForTrue  ( ( Functions.Not( PARSEBUSY ))  ) ) 
                     { 
                     __context__.SourceCodeLine = 237;
                     PARSEBUSY = (ushort) ( 1 ) ; 
                     __context__.SourceCodeLine = 238;
                     PARSEDATA (  __context__  ) ; 
+                    __context__.SourceCodeLine = 240;
+                    PARSEBUSY = (ushort) ( 0 ) ; 
                     } 
-                
-                __context__.SourceCodeLine = 240;
-                PARSEBUSY = (ushort) ( 0 ) ; 
-                
                 
             }
             catch (Exception e) { ObjectCatchHandler(e); }
