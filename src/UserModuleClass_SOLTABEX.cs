@@ -199,7 +199,7 @@ namespace UserModule_SOLTABEX
                 
                 __context__.SourceCodeLine = 286;
                 // The delimiter must be set before any reply is parsed or any route is sent,
-                // because both depend on it. Its capacity of 2 on line 200 holds exactly CR LF.
+                // because both depend on it. Its capacity of 2 holds exactly CR LF.
                 DELIMITER  .UpdateValue ( Functions.Chr( 13 ) + Functions.Chr( 10 )  ) ; 
                 __context__.SourceCodeLine = 291;
                 // The status request is sent only after the framework finishes initialization, so
@@ -226,7 +226,7 @@ namespace UserModule_SOLTABEX
             OUTPUT_SOURCE = new InOutArray<AnalogInput>( 32, this );
             for( uint i = 0; i < 32; i++ )
             {
-                // InOutArray is 1-based, so slot i+1 holds signal index i. The 32 inputs are
+                // InOutArray is 1-based, so slot i+1 holds signal index i+1. The 32 inputs are
                 // numbered 1 to 32 for both routing and feedback.
                 OUTPUT_SOURCE[i+1] = new AnalogInput( OUTPUT_SOURCE__AnalogSerialInput__ + i, OUTPUT_SOURCE__AnalogSerialInput__, this );
                 m_AnalogInputList.Add( OUTPUT_SOURCE__AnalogSerialInput__ + i, OUTPUT_SOURCE[i+1] );
